@@ -1,0 +1,76 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class shop : MonoBehaviour
+{
+    private Sprite[] characters;
+    public static int defaultMobieValue = 10;
+
+    private void OnMouseDown()
+    {
+        buyARandomMobie();
+    }
+
+    public void buyARandomMobie()
+        {
+            if(checkIfCoins()){
+            characters = Resources.LoadAll<Sprite>("Images/Mobies/Used");
+            int choosenMobieIndex = Random.Range(2, characters.Length + 1);
+            this.goToStartMenu();
+            if (PlayerPrefs.HasKey("mobie" + choosenMobieIndex))
+            {
+                utils.deleteAllGameObjects();
+                var prefab2 = Instantiate(Resources.Load("Scenes/MessageBox")) as GameObject;
+                prefab2.name = "MessageBox";
+
+                Text mesg1 = GameObject.Find("title").GetComponent<Text>();
+                mesg1.text = "Oops :(";
+
+                Text mesg2 = GameObject.Find("message").GetComponent<Text>();
+                mesg2.text = "You already buyed the mobie called " + utils.getMobieNameByNumber(choosenMobieIndex) + "!";
+
+            }
+            else
+            {
+                utils.deleteAllGameObjects();
+                var prefab2 = Instantiate(Resources.Load("Scenes/MessageBox")) as GameObject;
+                prefab2.name = "MessageBox";
+
+                Text mesg1 = GameObject.Find("title").GetComponent<Text>();
+                mesg1.text = "Yaaay :D";
+
+                Text mesg2 = GameObject.Find("message").GetComponent<Text>();
+                mesg2.text = "Congratulations you obtained the Mobie called " + utils.getMobieNameByNumber(choosenMobieIndex) + "!";
+
+                PlayerPrefs.SetInt("mobie" + choosenMobieIndex, 1);
+            }
+            }
+            
+
+        }
+    
+
+    public bool checkIfCoins()
+    {
+
+        if (PlayerPrefs.HasKey("money") && PlayerPrefs.GetInt("money") >= defaultMobieValue)
+        {
+            PlayerPrefs.SetInt("money", PlayerPrefs.GetInt("money") - defaultMobieValue);
+        
+            return true;
+        }
+
+        return false;
+
+    }
+
+    public void goToStartMenu()
+    {
+        utils.deleteAllGameObjects();
+        var prefab = Instantiate(Resources.Load("Scenes/StartMenu")) as GameObject;
+        prefab.name = "StartMenu";
+        utils.checkScore("moneyValue");
+
+    }
+
+}
