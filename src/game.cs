@@ -47,7 +47,7 @@ public class game : Photon.PunBehaviour
     public Sprite spriteToChooseP2;
 
 
-    void Start()
+    IEnumerator Start()
     {
         if (!PlayerPrefs.HasKey("choosenMobieP2"))
         {
@@ -77,7 +77,9 @@ public class game : Photon.PunBehaviour
             while (!readyMatch)
             {
                 //checking ready to play!
+                yield return null;
             }
+            spriteToChooseP1 = player1.GetComponent<SpriteRenderer>().sprite;
 
         }
 
@@ -248,7 +250,7 @@ public class game : Photon.PunBehaviour
         {
             if (GameObject.Find("player2(Clone)"))
             {
-                i = 9;
+                i = 10;
             }
             yield return new WaitForSeconds(1);
         }
