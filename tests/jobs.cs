@@ -175,7 +175,7 @@ public class jobs
         Assert.Equal("mobie2", sprite("playerBot"));
         Assert.Equal(new Vector3(0.1f, 0.14f, 0), GameObject.Find("player1").transform.localScale);
         Assert.Equal(new object[] { 10f, 50000f, null, false }, new[] { "movementSpeed", "jumpForce", "target", "playerEnchanted" }.Select(f => serialized("player1", f)));
-        Assert.Empty(UnityEngine.Object.FindObjectsOfType<GameObject>().Where(o => o.name.EndsWith("Effect(Clone)")));
+        Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<GameObject>(), o => o.name.EndsWith("Effect(Clone)"));
     }
 
     [Fact]
