@@ -130,6 +130,7 @@ public class jobs
         Assert.True(GameObject.Find("playerBot").transform.Find("CookieEffect(Clone)"));
     }
 
+    // mobie5's, the ball frozen, is fire1RunsPlayer1sPowerWhileItsBarLasts
     [Fact]
     public void powersOfMobies1To10()
     {
@@ -143,8 +144,6 @@ public class jobs
         Assert.Equal(RigidbodyConstraints2D.FreezePositionX, body("ball").constraints);
         power("mobie4");
         Assert.Equal(RigidbodyConstraints2D.FreezePositionY, body("ball").constraints);
-        power("mobie5");
-        Assert.True(body("ball").isKinematic);
         power("mobie6");
         Assert.Equal("egg", sprite("playerBot"));
         Assert.Equal(RigidbodyConstraints2D.FreezePosition | RigidbodyConstraints2D.FreezeRotation, body("playerBot").constraints);
