@@ -74,6 +74,7 @@ public class characterSkills : MonoBehaviour
     {
         // Freeze ball in air
         rbball.isKinematic = true;
+        rbball.velocity = Vector2.zero;
     }
 
     //broke

@@ -208,6 +208,7 @@ public class game : Photon.PunBehaviour
             player2.transform.localPosition = playerBotDefPos;
         }
         ballRigidBody.isKinematic = true;
+        ballRigidBody.velocity = Vector2.zero;
         player1.transform.localPosition = player1DefPos;
         ball.transform.localPosition = defaultBallPosition;
 
@@ -246,7 +247,7 @@ public class game : Photon.PunBehaviour
     {
         freezeEverything();
 
-        for (int i = 0; i <= 10; i++)
+        for (int i = 0; i <= 10 || !GameObject.Find("player2(Clone)"); i++)
         {
             if (GameObject.Find("player2(Clone)"))
             {
@@ -303,8 +304,11 @@ public class game : Photon.PunBehaviour
     {
         ballRigidBody.gravityScale = gravityScaleBall;
         ballRigidBody.constraints = RigidbodyConstraints2D.None;
-        playerBot.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.None;
-        playerBot.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
+        if (playerBot)
+        {
+            playerBot.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.None;
+            playerBot.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
+        }
         player1.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.None;
         player1.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
 
@@ -324,20 +328,26 @@ public class game : Photon.PunBehaviour
         }
         player1.GetComponent<playerMovement>().setMovementSpeed(10);
         player1.GetComponent<playerMovement>().setJumpForce(50000);
-        playerBot.GetComponent<playerAI>().setMovementSpeed(4);
-        playerBot.GetComponent<playerAI>().setJumpForce(20000);
+        if (playerBot)
+        {
+            playerBot.GetComponent<playerAI>().setMovementSpeed(4);
+            playerBot.GetComponent<playerAI>().setJumpForce(20000);
+        }
 
         ballRigidBody.isKinematic = false;
 
-        playerBot.GetComponent<SpriteRenderer>().sprite = spriteToChooseP2;
+        if (playerBot)
+            playerBot.GetComponent<SpriteRenderer>().sprite = spriteToChooseP2;
         player1.GetComponent<SpriteRenderer>().sprite = spriteToChooseP1;
 
         var scaleReversed = new Vector2(scaleDefaultX * -1, scaleDefaultY);
-        playerBot.transform.localScale = scaleReversed;
+        if (playerBot)
+            playerBot.transform.localScale = scaleReversed;
         var scaleDefault = new Vector2(scaleDefaultX, scaleDefaultY);
         player1.transform.localScale = scaleDefault;
 
-        playerBot.GetComponent<playerAI>().setTarget(playerBot.GetComponent<playerAI>().defaultTarget);
+        if (playerBot)
+            playerBot.GetComponent<playerAI>().setTarget(playerBot.GetComponent<playerAI>().defaultTarget);
 
         player1.GetComponent<playerMovement>().setTarget(playerMovement.defaultTarget);
         player1.GetComponent<playerMovement>().playerEnchanted = false;

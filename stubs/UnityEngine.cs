@@ -56,6 +56,10 @@ namespace UnityEngine
 
         public T GetComponent<T>()
         {
+            if (destroyed)
+            {
+                throw new InvalidOperationException(name + " is destroyed and still used");
+            }
             return components.OfType<T>().FirstOrDefault();
         }
 
@@ -193,6 +197,7 @@ namespace UnityEngine
     {
         public float x;
         public float y;
+        public static readonly Vector2 zero = new Vector2(0, 0);
 
         public Vector2(float x, float y)
         {

@@ -36,8 +36,11 @@ public class jobs
     [Fact]
     public void goalCountsAndPutsEverythingBack()
     {
-        run("match mobie1 mobie2", "wait 3.5", "move 1", "ball 3 -3", "wait 0.5", "goal 1");
+        run("match mobie1 mobie2", "wait 3.5", "move 1", "ball 3 -3", "wait 0.5");
+        body("ball").velocity = new Vector2(3, 4);
+        run("goal 1");
         Assert.Equal("1", text("p1Score"));
+        Assert.Equal(Vector2.zero, body("ball").velocity);
         Assert.Equal(new[] { -2.08f, 2f, -18.57f }, new[] { x("player1"), x("playerBot"), x("ball") });
         Assert.Equal("3", text("pointScore"));
     }
@@ -105,8 +108,10 @@ public class jobs
         Assert.False(body("ball").isKinematic);
         var powerP1 = GameObject.Find("powerP1").GetComponent<Slider>();
         float before = powerP1.value;
+        body("ball").velocity = new Vector2(3, 4);
         run("press Fire1", "wait 0.1");
         Assert.True(body("ball").isKinematic);
+        Assert.Equal(Vector2.zero, body("ball").velocity);
         Assert.True(powerP1.value < before);
         run("release Fire1", "wait 0.1");
         Assert.False(body("ball").isKinematic);
@@ -213,7 +218,7 @@ public class jobs
     [Fact]
     public void twoPlayerMatchAsTheMaster()
     {
-        run("online mobie3 mobie5 master", "join", "wait 3");
+        run("online mobie3 mobie5 master", "wait 12", "join", "wait 3");
         Assert.Equal(new[] { "mobie3", "mobie5" }, new[] { sprite("player1"), sprite("player2") });
         Assert.Equal(body("ball").position, PhotonNetwork.sent.Single());
     }
