@@ -236,7 +236,7 @@ public class game : Photon.PunBehaviour
             player2.GetComponent<playerMovement>().setIsFreeze(false);
         }
 
-        ballRigidBody.GetComponent<Rigidbody2D>().isKinematic = false;
+        ballRigidBody.isKinematic = false;
         pointScore.text = "";
 
         enablePower = true;
@@ -403,7 +403,7 @@ public class game : Photon.PunBehaviour
         gameResult.text = t1;
 
         Text result = GameObject.Find("result").GetComponent<Text>();
-        result.text = t2 + defaultMoney.ToString() + " Coins!";
+        result.text = t2 + defaultMoney + " Coins!";
 
         utils.checkScore("moneyValueEnd");
 
@@ -439,18 +439,18 @@ public class game : Photon.PunBehaviour
             if (PhotonNetwork.isMasterClient)
             {
                 var currentPlayerSprite = GameObject.Find("player1").GetComponent<SpriteRenderer>();
-                currentPlayerSprite.sprite = utils.getGivenCharacter(PlayerPrefs.GetString("choosenMobie").ToString());
+                currentPlayerSprite.sprite = utils.getGivenCharacter(PlayerPrefs.GetString("choosenMobie"));
 
                 var currerntPlayerSpriteP2 = GameObject.Find("player2").GetComponent<SpriteRenderer>();
-                currerntPlayerSpriteP2.sprite = utils.getGivenCharacter(PlayerPrefs.GetString("choosenMobieP2").ToString());
+                currerntPlayerSpriteP2.sprite = utils.getGivenCharacter(PlayerPrefs.GetString("choosenMobieP2"));
             }
             else
             {
                 var currentPlayerSprite = GameObject.Find("player1").GetComponent<SpriteRenderer>();
-                currentPlayerSprite.sprite = utils.getGivenCharacter(PlayerPrefs.GetString("choosenMobieP2").ToString());
+                currentPlayerSprite.sprite = utils.getGivenCharacter(PlayerPrefs.GetString("choosenMobieP2"));
 
                 var currerntPlayerSpriteP2 = GameObject.Find("player2").GetComponent<SpriteRenderer>();
-                currerntPlayerSpriteP2.sprite = utils.getGivenCharacter(PlayerPrefs.GetString("choosenMobie").ToString());
+                currerntPlayerSpriteP2.sprite = utils.getGivenCharacter(PlayerPrefs.GetString("choosenMobie"));
             }
         }
         else
@@ -471,7 +471,7 @@ public class game : Photon.PunBehaviour
         {
             player2.GetComponent<playerMovement>().setIsFreeze(true);
         }
-        ballRigidBody.GetComponent<Rigidbody2D>().isKinematic = true;
+        ballRigidBody.isKinematic = true;
     }
 
     public void unFreezeEverything()
@@ -485,7 +485,7 @@ public class game : Photon.PunBehaviour
         {
             player2.GetComponent<playerMovement>().setIsFreeze(false);
         }
-        ballRigidBody.GetComponent<Rigidbody2D>().isKinematic = false;
+        ballRigidBody.isKinematic = false;
 
     }
 
