@@ -55,14 +55,14 @@ public class game : Photon.PunBehaviour
             spriteToChooseP2 = playerBot.GetComponent<SpriteRenderer>().sprite;
 
             Regex rgx = new Regex("[^0-9 -]");
-            string str1 = player1.GetComponent<SpriteRenderer>().sprite.name;
-            string str2 = playerBot.GetComponent<SpriteRenderer>().sprite.name;
+            string numberP1 = player1.GetComponent<SpriteRenderer>().sprite.name;
+            string numberP2 = playerBot.GetComponent<SpriteRenderer>().sprite.name;
 
-            str1 = rgx.Replace(str1, string.Empty);
-            str2 = rgx.Replace(str2, string.Empty);
+            numberP1 = rgx.Replace(numberP1, string.Empty);
+            numberP2 = rgx.Replace(numberP2, string.Empty);
 
-            GameObject.Find("p1").GetComponent<Text>().text = utils.getMobieNameByNumber(int.Parse(str1)) + ":";
-            GameObject.Find("p2").GetComponent<Text>().text = utils.getMobieNameByNumber(int.Parse(str2)) + ":";
+            GameObject.Find("p1").GetComponent<Text>().text = utils.getMobieNameByNumber(int.Parse(numberP1)) + ":";
+            GameObject.Find("p2").GetComponent<Text>().text = utils.getMobieNameByNumber(int.Parse(numberP2)) + ":";
 
             Destroy(player2);
         }
@@ -393,17 +393,17 @@ public class game : Photon.PunBehaviour
         }
     }
 
-    public void endGame(string t1, string t2)
+    public void endGame(string resultMessage, string moneySign)
     {
         utils.deleteAllGameObjects();
         var endGameView = Instantiate(Resources.Load("Scenes/EndGame")) as GameObject;
         endGameView.name = "EndGame";
 
         Text gameResult = GameObject.Find("winorloose").GetComponent<Text>();
-        gameResult.text = t1;
+        gameResult.text = resultMessage;
 
         Text result = GameObject.Find("result").GetComponent<Text>();
-        result.text = t2 + defaultMoney + " Coins!";
+        result.text = moneySign + defaultMoney + " Coins!";
 
         utils.checkScore("moneyValueEnd");
 
@@ -441,16 +441,16 @@ public class game : Photon.PunBehaviour
                 var currentPlayerSprite = GameObject.Find("player1").GetComponent<SpriteRenderer>();
                 currentPlayerSprite.sprite = utils.getGivenCharacter(PlayerPrefs.GetString("choosenMobie"));
 
-                var currerntPlayerSpriteP2 = GameObject.Find("player2").GetComponent<SpriteRenderer>();
-                currerntPlayerSpriteP2.sprite = utils.getGivenCharacter(PlayerPrefs.GetString("choosenMobieP2"));
+                var currentPlayerSpriteP2 = GameObject.Find("player2").GetComponent<SpriteRenderer>();
+                currentPlayerSpriteP2.sprite = utils.getGivenCharacter(PlayerPrefs.GetString("choosenMobieP2"));
             }
             else
             {
                 var currentPlayerSprite = GameObject.Find("player1").GetComponent<SpriteRenderer>();
                 currentPlayerSprite.sprite = utils.getGivenCharacter(PlayerPrefs.GetString("choosenMobieP2"));
 
-                var currerntPlayerSpriteP2 = GameObject.Find("player2").GetComponent<SpriteRenderer>();
-                currerntPlayerSpriteP2.sprite = utils.getGivenCharacter(PlayerPrefs.GetString("choosenMobie"));
+                var currentPlayerSpriteP2 = GameObject.Find("player2").GetComponent<SpriteRenderer>();
+                currentPlayerSpriteP2.sprite = utils.getGivenCharacter(PlayerPrefs.GetString("choosenMobie"));
             }
         }
         else

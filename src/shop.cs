@@ -20,27 +20,27 @@ public class shop : MonoBehaviour
             if (PlayerPrefs.HasKey("mobie" + choosenMobieIndex))
             {
                 utils.deleteAllGameObjects();
-                var prefab2 = Instantiate(Resources.Load("Scenes/MessageBox")) as GameObject;
-                prefab2.name = "MessageBox";
+                var messageBox = Instantiate(Resources.Load("Scenes/MessageBox")) as GameObject;
+                messageBox.name = "MessageBox";
 
-                Text mesg1 = GameObject.Find("title").GetComponent<Text>();
-                mesg1.text = "Oops :(";
+                Text title = GameObject.Find("title").GetComponent<Text>();
+                title.text = "Oops :(";
 
-                Text mesg2 = GameObject.Find("message").GetComponent<Text>();
-                mesg2.text = "You already buyed the mobie called " + utils.getMobieNameByNumber(choosenMobieIndex) + "!";
+                Text message = GameObject.Find("message").GetComponent<Text>();
+                message.text = "You already buyed the mobie called " + utils.getMobieNameByNumber(choosenMobieIndex) + "!";
 
             }
             else
             {
                 utils.deleteAllGameObjects();
-                var prefab2 = Instantiate(Resources.Load("Scenes/MessageBox")) as GameObject;
-                prefab2.name = "MessageBox";
+                var messageBox = Instantiate(Resources.Load("Scenes/MessageBox")) as GameObject;
+                messageBox.name = "MessageBox";
 
-                Text mesg1 = GameObject.Find("title").GetComponent<Text>();
-                mesg1.text = "Yaaay :D";
+                Text title = GameObject.Find("title").GetComponent<Text>();
+                title.text = "Yaaay :D";
 
-                Text mesg2 = GameObject.Find("message").GetComponent<Text>();
-                mesg2.text = "Congratulations you obtained the Mobie called " + utils.getMobieNameByNumber(choosenMobieIndex) + "!";
+                Text message = GameObject.Find("message").GetComponent<Text>();
+                message.text = "Congratulations you obtained the Mobie called " + utils.getMobieNameByNumber(choosenMobieIndex) + "!";
 
                 PlayerPrefs.SetInt("mobie" + choosenMobieIndex, 1);
             }
